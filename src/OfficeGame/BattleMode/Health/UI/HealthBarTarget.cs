@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Code.OfficeGame.BattleMode.Health.UI
+{
+    public class HealthBarTarget : MonoBehaviour
+    {
+    }
+}
