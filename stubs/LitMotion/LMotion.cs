@@ -1,0 +1,99 @@
+// Stand-in for LitMotion: tweens of float, Vector3 and Color, built with LMotion.Create and bound to a setter.
+using System;
+using UnityEngine;
+
+namespace LitMotion
+{
+    public enum DelayType { FirstLoop, EveryLoop }
+
+    public enum Ease { Linear, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InBack, OutBack }
+
+    /// <summary>Which clock a motion reads: Time.time, or Time.unscaledTime when it ignores the time scale.</summary>
+    public sealed class MotionScheduler
+    {
+        public static readonly MotionScheduler Update = new(false);
+        public static readonly MotionScheduler UpdateIgnoreTimeScale = new(true);
+
+        private readonly bool _ignoreTimeScale;
+        private MotionScheduler(bool ignoreTimeScale) => _ignoreTimeScale = ignoreTimeScale;
+        internal float Now => _ignoreTimeScale ? Time.unscaledTime : Time.time;
+    }
+
+    public static class LMotion
+    {
+        public static MotionBuilder<float> Create(float from, float to, float duration) => new(from, to, duration, Mathf.LerpUnclamped);
+        public static MotionBuilder<Vector3> Create(Vector3 from, Vector3 to, float duration) => new(from, to, duration, Vector3.LerpUnclamped);
+        public static MotionBuilder<Color> Create(Color from, Color to, float duration) => new(from, to, duration, Color.LerpUnclamped);
+    }
+
+    /// <summary>The settings of a motion not yet started; Bind starts it. Motions do not loop, so the delay type
+    /// changes nothing.</summary>
+    public struct MotionBuilder<T>
+    {
+        private readonly T _from, _to;
+        private readonly float _duration;
+        private readonly Func<T, T, float, T> _lerp;
+        private float _delay;
+        private bool _skipValuesDuringDelay;
+        private Ease _ease;
+        private MotionScheduler _scheduler;
+
+        internal MotionBuilder(T from, T to, float duration, Func<T, T, float, T> lerp)
+        {
+            _from = from;
+            _to = to;
+            _duration = duration;
+            _lerp = lerp;
+            _delay = 0f;
+            _skipValuesDuringDelay = true;
+            _ease = Ease.Linear;
+            _scheduler = MotionScheduler.Update;
+        }
+
+        public MotionBuilder<T> WithDelay(float delay, DelayType delayType = DelayType.FirstLoop, bool skipValuesDuringDelay = true)
+        {
+            MotionBuilder<T> builder = this;
+            builder._delay = delay;
+            builder._skipValuesDuringDelay = skipValuesDuringDelay;
+            return builder;
+        }
+
+        public MotionBuilder<T> WithEase(Ease ease)
+        {
+            MotionBuilder<T> builder = this;
+            builder._ease = ease;
+            return builder;
+        }
+
+        public MotionBuilder<T> WithScheduler(MotionScheduler scheduler)
+        {
+            MotionBuilder<T> builder = this;
+            builder._scheduler = scheduler;
+            return builder;
+        }
+
+        public MotionHandle Bind(Action<T> action) => MotionDispatcher.Add(new Motion<T>(_from, _to, _lerp, action)
+        {
+            Duration = _duration, Delay = _delay, SkipValuesDuringDelay = _skipValuesDuringDelay, Ease = _ease,
+            Scheduler = _scheduler ?? MotionScheduler.Update
+        });
+    }
+
+    /// <summary>Penner's easing curves; Back overshoots with c1 = 1.70158.</summary>
+    internal static class Easing
+    {
+        private const float C1 = 1.70158f, C3 = C1 + 1f;
+
+        public static float Evaluate(Ease ease, float t) => ease switch
+        {
+            Ease.InQuad => t * t,
+            Ease.OutQuad => 1f - (1f - t) * (1f - t),
+            Ease.InOutQuad => t < 0.5f ? 2f * t * t : 1f - (-2f * t + 2f) * (-2f * t + 2f) / 2f,
+            Ease.InCubic => t * t * t,
+            Ease.OutCubic => 1f - (1f - t) * (1f - t) * (1f - t),
+            Ease.InBack => C3 * t * t * t - C1 * t * t,
+            Ease.OutBack => 1f + C3 * (t - 1f) * (t - 1f) * (t - 1f) + C1 * (t - 1f) * (t - 1f),
+            _ => t
+        };
+    }
+}
