@@ -15,13 +15,13 @@ namespace Code.OfficeGame.BattleMode.CursorControl
         {
             _inputService = inputService;
             _inputService.BindActionPerformed(
-                InputActionMapType.BattleMode,
-                InputAction.FreeCursor,
+                InputMap.BattleMode,
+                GameplayInputActions.FreeCursor,
                 EnableCursor
             );
             _inputService.BindActionCancelled(
-                InputActionMapType.BattleMode,
-                InputAction.FreeCursor,
+                InputMap.BattleMode,
+                GameplayInputActions.FreeCursor,
                 DisableCursor
             );
         }
@@ -42,13 +42,13 @@ namespace Code.OfficeGame.BattleMode.CursorControl
         public void Dispose()
         {
             _inputService.UnbindActionPerformed(
-                InputActionMapType.BattleMode,
-                InputAction.FreeCursor,
+                InputMap.BattleMode,
+                GameplayInputActions.FreeCursor,
                 EnableCursor
             );
             _inputService.UnbindActionCancelled(
-                InputActionMapType.BattleMode,
-                InputAction.FreeCursor,
+                InputMap.BattleMode,
+                GameplayInputActions.FreeCursor,
                 DisableCursor
             );
         }

@@ -420,7 +420,7 @@ namespace Code.OfficeGame.BattleMode.Timeline
                 for (var i = 0; i < _entities.Length; i++)
                 {
                     if (_entities[i].EntityHealth.IsDead) continue;
-                    if (_entities[i].TeamData.Team == EntityTeam.Player)
+                    if (_entities[i].TeamData.Team == EntityTeam.Good)
                     {
                         if ((readySlotsMask & (1UL << i)) != 0) playerRestarted = true;
                         else if (_workingSlots[i].ActionType != BattleActionType.None && !_workingSlots[i].ActionData.Finished) anyOtherStillRunning = true;

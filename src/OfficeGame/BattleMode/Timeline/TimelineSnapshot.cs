@@ -21,17 +21,17 @@ namespace Code.OfficeGame.BattleMode.Timeline
         public readonly HitBoxPartType HitPart;
         public readonly int Value;
 
-        public TimelineEvent(int frame, int slotIndex, UnityEngine.EntityId entityId, TimelineEventType eventType, int interruptionStage,
-            UnityEngine.Vector3 worldPosition = default, HitBoxPartType hitPart = HitBoxPartType.Head, int value = 0)
+        public TimelineEvent(int Frame, int EntitySlotIndex, UnityEngine.EntityId EntityId, TimelineEventType EventType, int InterruptionStage,
+            UnityEngine.Vector3 WorldPosition = default, HitBoxPartType HitBoxPartType = HitBoxPartType.Head, int Damage = 0)
         {
-            Frame = frame;
-            SlotIndex = slotIndex;
-            EntityId = entityId;
-            EventType = eventType;
-            InterruptionStage = interruptionStage;
-            WorldPosition = worldPosition;
-            HitPart = hitPart;
-            Value = value;
+            this.Frame = Frame;
+            SlotIndex = EntitySlotIndex;
+            this.EntityId = EntityId;
+            this.EventType = EventType;
+            this.InterruptionStage = InterruptionStage;
+            this.WorldPosition = WorldPosition;
+            HitPart = HitBoxPartType;
+            Value = Damage;
         }
     }
     /// <summary>

@@ -1,0 +1,10 @@
+namespace Code.Game.OfficeGame.Text
+{
+    public enum TextAppearType
+    {
+        Dissolve,
+        Fall,
+        Rise,
+        Pop
+    }
+}

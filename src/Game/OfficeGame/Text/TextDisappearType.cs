@@ -1,0 +1,10 @@
+namespace Code.Game.OfficeGame.Text
+{
+    public enum TextDisappearType
+    {
+        Dissolve,
+        Fall,
+        Rise,
+        Shrink
+    }
+}

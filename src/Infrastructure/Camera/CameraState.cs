@@ -1,0 +1,8 @@
+namespace Code.Infrastructure.Camera
+{
+    public abstract class CameraState
+    {
+        public abstract void Enter(UnityEngine.Camera camera);
+        public abstract void Exit();
+    }
+}

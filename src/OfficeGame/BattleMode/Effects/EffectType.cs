@@ -1,0 +1,8 @@
+namespace Code.OfficeGame.BattleMode.Effects
+{
+    public enum EffectType
+    {
+        Attack,
+        Defense
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Code.OfficeGame.BattleMode.Health
+{
+    [Serializable]
+    public struct HealthData
+    {
+        public int MaxHealth;
+        public int CurrentHealth;
+    }
+}

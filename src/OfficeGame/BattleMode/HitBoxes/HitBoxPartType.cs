@@ -1,0 +1,10 @@
+namespace Code.OfficeGame.BattleMode.HitBoxes
+{
+    public enum HitBoxPartType
+    {
+        Head,
+        Chest,
+        RAnkle,
+        RHand
+    }
+}

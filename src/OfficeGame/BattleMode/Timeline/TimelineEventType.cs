@@ -1,0 +1,10 @@
+namespace Code.OfficeGame.BattleMode.Timeline
+{
+    public enum TimelineEventType
+    {
+        ActionCompleted,
+        HitLanded,
+        EntityDied,
+        Staggered
+    }
+}
