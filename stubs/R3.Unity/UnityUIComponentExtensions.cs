@@ -4,6 +4,13 @@ using UnityEngine.UI;
 
 namespace R3
 {
+    internal static class UnityLogging
+    {
+        /// <summary>An exception thrown inside a subscription goes to the engine's log, as the Unity integration sets up.</summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Install() => ObservableSystem.RegisterUnhandledExceptionHandler(UnityEngine.Debug.LogException);
+    }
+
     public static class UnityUIComponentExtensions
     {
         /// <summary>Sends the current value on subscribe, then each change.</summary>

@@ -9,7 +9,7 @@ namespace Reflex.Core
     /// <summary>Sits on a scene's GameObject with the IInstaller components; its container lives as long as it does.</summary>
     public sealed class SceneScope : MonoBehaviour
     {
-        internal Container Container;
+        public Container Container { get; internal set; }
 
         private void OnDestroy() => Container?.Dispose();
     }
