@@ -15,7 +15,6 @@ namespace UnityEngine.AddressableAssets
         public AssetReference(string guid) => m_AssetGUID = guid;
 
         public virtual object RuntimeKey => m_AssetGUID;
-        public bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
     }
 
     public static class Addressables
@@ -51,7 +50,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         internal AsyncOperationHandle(AsyncOperation<TObject> operation) => Operation = operation;
 
         public bool IsValid() => Operation is { Released: false };
-        public bool IsDone => Operation.Task.IsCompleted;
         public Task<TObject> Task => Operation.Task;
         public AsyncOperationStatus Status => Operation.Task.IsCompletedSuccessfully ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
         public TObject Result => Operation.Task.IsCompletedSuccessfully ? Operation.Task.Result : default;

@@ -56,7 +56,6 @@ namespace UnityEngine.InputSystem
         public bool enabled { get; private set; }
         public IReadOnlyList<InputAction> actions => Actions;
         public void Enable() => enabled = true;
-        public void Disable() => enabled = false;
 
         public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false) =>
             Actions.FirstOrDefault(a => a.name == actionNameOrId)

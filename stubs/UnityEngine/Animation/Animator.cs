@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Animator: parameters and per-layer states known by hash, with crossfades; no clips play.
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Text;
 
@@ -11,14 +10,12 @@ namespace UnityEngine
 
     public class AnimatorControllerParameter
     {
-        internal AnimatorControllerParameter(int nameHash, string name, AnimatorControllerParameterType type)
+        internal AnimatorControllerParameter(int nameHash, AnimatorControllerParameterType type)
         {
             this.nameHash = nameHash;
-            this.name = name;
             this.type = type;
         }
 
-        public string name { get; }
         public int nameHash { get; }
         public AnimatorControllerParameterType type { get; }
     }
@@ -27,20 +24,15 @@ namespace UnityEngine
     {
         internal AnimatorStateInfo(int hash, float time)
         {
-            fullPathHash = shortNameHash = hash;
+            fullPathHash = hash;
             length = Animator.StateLength;
             normalizedTime = time / length;
         }
 
-        /// <summary>States are known only by the hash they were started with, so both hashes are that one.</summary>
+        /// <summary>States are known only by the hash they were started with.</summary>
         public int fullPathHash { get; }
-        public int shortNameHash { get; }
         public float normalizedTime { get; }
         public float length { get; }
-
-        /// <summary>Matches the state's name, with or without a "Layer." prefix.</summary>
-        public bool IsName(string name) =>
-            Animator.StringToHash(name) == shortNameHash || Animator.StringToHash(name.Substring(name.LastIndexOf('.') + 1)) == shortNameHash;
     }
 
     public struct AnimatorTransitionInfo
@@ -62,7 +54,6 @@ namespace UnityEngine
         internal const float StateLength = 1f;
 
         private static readonly uint[] CrcTable = BuildCrcTable();
-        private static readonly ConcurrentDictionary<int, string> Names = new();
 
         [SerializeField] private bool m_ApplyRootMotion;
         [SerializeField] private int m_LayerCount = 1;
@@ -92,14 +83,12 @@ namespace UnityEngine
         public int layerCount => m_LayerCount;
         public int parameterCount => _parameters.Count;
 
-        /// <summary>A stable 32-bit hash (CRC-32 of the UTF-8 bytes); the name is remembered for GetParameter.</summary>
+        /// <summary>A stable 32-bit hash (CRC-32 of the UTF-8 bytes).</summary>
         public static int StringToHash(string name)
         {
             uint crc = 0xFFFFFFFFu;
             foreach (byte b in Encoding.UTF8.GetBytes(name ?? "")) crc = CrcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
-            int hash = (int)~crc;
-            Names.TryAdd(hash, name ?? "");
-            return hash;
+            return (int)~crc;
         }
 
         private static uint[] BuildCrcTable()
@@ -130,7 +119,7 @@ namespace UnityEngine
         {
             Parameter p = Find(id);
             if (p != null) return p;
-            p = new Parameter { Info = new AnimatorControllerParameter(id, Names.TryGetValue(id, out string n) ? n : "", type) };
+            p = new Parameter { Info = new AnimatorControllerParameter(id, type) };
             _parameters.Add(p);
             return p;
         }

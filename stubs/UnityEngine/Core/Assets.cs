@@ -39,6 +39,9 @@ namespace UnityEngine
                 .Select(f => folder.TrimEnd('/') + "/" + Path.GetFileNameWithoutExtension(f));
         }
 
+        /// <summary>A new run loads its assets anew, so nothing of an earlier run (such as input bindings) carries over.</summary>
+        internal static void Reset() => Loaded.Clear();
+
         /// <summary>Loads once per key; returns null when no file has that key.</summary>
         public static Object Load(string key)
         {

@@ -26,6 +26,7 @@ namespace UnityEngine
             Random.InitState(0);
             Cursor.lockState = CursorLockMode.None;
             SceneManager.Reset();
+            AssetDatabase.Reset();
             Physics.Reset();
             KinematicCharacterController.KinematicCharacterSystem.Reset();
             Graphics.Reset();

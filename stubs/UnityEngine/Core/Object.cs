@@ -31,7 +31,6 @@ namespace UnityEngine
         public HideFlags hideFlags { get; set; }
 
         public EntityId GetEntityId() => new(_id);
-        public int GetInstanceID() => _id;
 
         private static bool IsAlive(Object o) => o is not null && !o.IsDestroyed;
         public static implicit operator bool(Object o) => IsAlive(o);

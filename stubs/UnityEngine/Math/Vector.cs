@@ -87,8 +87,6 @@ namespace UnityEngine
             return current + d / (float)Math.Sqrt(sqr) * maxDistanceDelta;
         }
 
-        public static Vector3 ClampMagnitude(Vector3 vector, float maxLength) =>
-            vector.sqrMagnitude > maxLength * maxLength ? vector.normalized * maxLength : vector;
 
         public static float Angle(Vector3 from, Vector3 to)
         {

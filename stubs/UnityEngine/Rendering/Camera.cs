@@ -8,18 +8,9 @@ namespace UnityEngine
         /// <summary>Called for each camera that renders when no render pipeline is set.</summary>
         public static CameraCallback onPreCull;
 
-        [SerializeField] private float m_FieldOfView = 60f;
-        [SerializeField] private float m_NearClipPlane = 0.3f;
-        [SerializeField] private float m_FarClipPlane = 1000f;
+        [SerializeField] private float m_FieldOfView = 60f; // vertical, in degrees
         [SerializeField] private int m_PixelWidth = 1920;
         [SerializeField] private int m_PixelHeight = 1080;
-
-        /// <summary>Vertical, in degrees.</summary>
-        public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
-        public float nearClipPlane { get => m_NearClipPlane; set => m_NearClipPlane = value; }
-        public float farClipPlane { get => m_FarClipPlane; set => m_FarClipPlane = value; }
-        public int pixelWidth => m_PixelWidth;
-        public int pixelHeight => m_PixelHeight;
 
         /// <summary>Pixels from the bottom-left corner; z is the distance along the camera's forward (negative
         /// behind it, where x and y come out mirrored).</summary>

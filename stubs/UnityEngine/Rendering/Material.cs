@@ -16,8 +16,6 @@ namespace UnityEngine
     public sealed class MaterialPropertyBlock
     {
         private readonly Dictionary<int, Color> _colors = new();
-
-        public bool isEmpty => _colors.Count == 0;
         public void SetColor(int nameID, Color value) => _colors[nameID] = value;
         public Color GetColor(int nameID) => _colors.TryGetValue(nameID, out Color c) ? c : default;
         public void Clear() => _colors.Clear();

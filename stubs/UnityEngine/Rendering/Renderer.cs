@@ -20,17 +20,6 @@ namespace UnityEngine
             set => m_Materials = (Material[])(value ?? Array.Empty<Material>()).Clone();
         }
 
-        /// <summary>The first material; setting it replaces the first slot (or makes the only one).</summary>
-        public Material sharedMaterial
-        {
-            get => m_Materials.Length > 0 ? m_Materials[0] : null;
-            set
-            {
-                if (m_Materials.Length == 0) m_Materials = new[] { value };
-                else m_Materials[0] = value;
-            }
-        }
-
         public void GetPropertyBlock(MaterialPropertyBlock dest) => dest.CopyFrom(_block);
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
