@@ -32,13 +32,8 @@ namespace Reflex.Core
 
         private ContainerBuilder Add(Binding binding, Type[] contracts)
         {
-            if (contracts == null || contracts.Length == 0) contracts = new[] { binding.Concrete };
-            foreach (Type contract in contracts)
-            {
-                if (!contract.IsAssignableFrom(binding.Concrete))
-                    throw new ArgumentException($"{binding.Concrete.Name} does not implement the contract {contract.Name}.");
-                _bindings.Add((contract, binding));
-            }
+            if (contracts.Length == 0) contracts = new[] { binding.Concrete };
+            foreach (Type contract in contracts) _bindings.Add((contract, binding));
             return this;
         }
 
@@ -49,8 +44,6 @@ namespace Reflex.Core
     {
         private readonly Dictionary<Type, List<Binding>> _byContract = new();
         private readonly List<IDisposable> _created = new(); // singletons built here, in order of creation
-        private readonly HashSet<Type> _building = new();
-        private bool _disposed;
 
         internal Container(List<(Type contract, Binding binding)> bindings)
         {
@@ -69,7 +62,6 @@ namespace Reflex.Core
 
         internal object Resolve(Type type, string requester)
         {
-            if (_disposed) throw new ObjectDisposedException(nameof(Container), $"Reflex: {type.FullName} requested by {requester} from a disposed container.");
             if (type == typeof(Container)) return this;
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IEnumerable<>)) return All(type.GetGenericArguments()[0]);
             if (!_byContract.TryGetValue(type, out List<Binding> list))
@@ -89,29 +81,21 @@ namespace Reflex.Core
         {
             if (binding.Instance != null) return binding.Instance;
             Type type = binding.Concrete;
-            if (!_building.Add(type)) throw new InvalidOperationException($"Reflex: {type.FullName} depends on itself through its constructor.");
-            try
-            {
-                ConstructorInfo constructor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).FirstOrDefault()
-                                              ?? throw new InvalidOperationException($"Reflex: {type.FullName} has no public constructor.");
-                object[] args = constructor.GetParameters()
-                    .Select(p => Resolve(p.ParameterType, $"the constructor of {type.FullName} (parameter '{p.Name}')")).ToArray();
-                object instance;
-                try { instance = constructor.Invoke(args); }
-                catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw(); throw; }
-                binding.Instance = instance;
-                if (instance is IDisposable disposable) _created.Add(disposable);
-                AttributeInjector.Inject(instance, this);
-                return instance;
-            }
-            finally { _building.Remove(type); }
+            ConstructorInfo constructor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).First();
+            object[] args = constructor.GetParameters()
+                .Select(p => Resolve(p.ParameterType, $"the constructor of {type.FullName} (parameter '{p.Name}')")).ToArray();
+            object instance;
+            try { instance = constructor.Invoke(args); }
+            catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw(); throw; }
+            binding.Instance = instance;
+            if (instance is IDisposable disposable) _created.Add(disposable);
+            AttributeInjector.Inject(instance, this);
+            return instance;
         }
 
         /// <summary>Disposes the singletons this container built, newest first; instances handed in are left alone.</summary>
         public void Dispose()
         {
-            if (_disposed) return;
-            _disposed = true;
             for (int i = _created.Count - 1; i >= 0; i--) _created[i].Dispose();
             _created.Clear();
         }

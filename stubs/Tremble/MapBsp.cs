@@ -15,7 +15,6 @@ namespace TinyGoose.Tremble
 
         /// <summary>The brush's box; only brush entities have one.</summary>
         public Bounds Bounds { get; internal set; }
-        internal bool HasBounds;
     }
 
     public static class MapBspGetters
@@ -31,9 +30,7 @@ namespace TinyGoose.Tremble
         /// <summary>Reads &lt;Assets&gt;/&lt;key&gt;.json.</summary>
         public static MapBsp Load(string key)
         {
-            string file = Path.Combine(AssetDatabase.Root, key + ".json");
-            if (!File.Exists(file)) throw new FileNotFoundException($"No map '{key}'.", file);
-            using JsonDocument document = JsonDocument.Parse(File.ReadAllText(file));
+            using JsonDocument document = JsonDocument.Parse(File.ReadAllText(Path.Combine(AssetDatabase.Root, key + ".json")));
             var map = new MapBsp { Name = key.Split('/', '\\').Last() };
             foreach (JsonElement json in document.RootElement.GetProperty("entities").EnumerateArray())
             {
@@ -45,7 +42,6 @@ namespace TinyGoose.Tremble
                 {
                     Vector3 min = ToVector(mins), max = ToVector(maxs);
                     entity.Bounds = new Bounds((min + max) * 0.5f, max - min);
-                    entity.HasBounds = true;
                 }
                 map.Entities.Add(entity);
             }

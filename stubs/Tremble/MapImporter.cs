@@ -47,11 +47,6 @@ namespace TinyGoose.Tremble
                 {
                     case Kind.Brush:
                     {
-                        if (!entity.HasBounds)
-                        {
-                            Debug.LogWarning($"Map '{map.Name}': brush '{className}' has no mins/maxs; skipped.");
-                            continue;
-                        }
                         var go = new GameObject(className);
                         go.transform.SetParent(root.transform, false);
                         go.transform.localPosition = entity.Bounds.center;
@@ -77,15 +72,9 @@ namespace TinyGoose.Tremble
                     }
                     case Kind.Prefab:
                     {
-                        var prefab = Resources.Load<GameObject>("Prefabs/Map/" + className);
-                        if (prefab == null)
-                        {
-                            Debug.LogError($"Map '{map.Name}': no prefab 'Prefabs/Map/{className}'; skipped.");
-                            continue;
-                        }
-                        GameObject go = Object.Instantiate(prefab, root.transform);
+                        GameObject go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Map/" + className), root.transform);
                         Place(go, entity);
-                        Configure(go.GetComponent(entry.type) ?? go.AddComponent(entry.type), map, entity);
+                        Configure(go.GetComponent(entry.type), map, entity);
                         break;
                     }
                 }
@@ -107,12 +96,7 @@ namespace TinyGoose.Tremble
             {
                 if (pair.Key is "classname" or "origin" or "angle") continue;
                 FieldInfo field = SerializedFields.Find(component.GetType(), pair.Key);
-                if (field == null) continue;
-                try { field.SetValue(component, Parse(pair.Value, field.FieldType)); }
-                catch (Exception e) when (e is FormatException or ArgumentException or NotSupportedException or OverflowException)
-                {
-                    Debug.LogWarning($"Map '{map.Name}': '{pair.Value}' does not fit {component.GetType().Name}.{field.Name} ({e.Message}).");
-                }
+                field?.SetValue(component, Parse(pair.Value, field.FieldType));
             }
             if (component is IOnImportFromMapEntity imported) imported.OnImportFromMapEntity(map, entity);
         }
@@ -123,8 +107,7 @@ namespace TinyGoose.Tremble
             if (type == typeof(bool)) return text.Trim() == "1" || text.Trim().Equals("true", StringComparison.OrdinalIgnoreCase);
             if (type.IsEnum) return Enum.Parse(type, text.Trim());
             if (type == typeof(Vector3)) return ParseVector(text);
-            if (type.IsPrimitive) return Convert.ChangeType(text.Trim(), type, CultureInfo.InvariantCulture);
-            throw new NotSupportedException($"map values of type {type.Name} are not read");
+            return Convert.ChangeType(text.Trim(), type, CultureInfo.InvariantCulture);
         }
 
         private static float ParseFloat(string text) => float.Parse(text.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture);

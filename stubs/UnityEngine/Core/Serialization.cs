@@ -19,7 +19,7 @@ namespace UnityEngine
             var fields = new List<FieldInfo>();
             for (Type current = t; current != null && current != typeof(object); current = current.BaseType)
                 fields.AddRange(current.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(f => !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField)))
+                    .Where(f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField)))
                                 && IsSerializable(f.FieldType)));
             return fields.ToArray();
         });
