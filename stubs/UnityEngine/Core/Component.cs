@@ -10,7 +10,6 @@ namespace UnityEngine
         public GameObject gameObject => GameObjectRef;
         public Transform transform => GameObjectRef.transform;
         public override string name { get => GameObjectRef.name; set => GameObjectRef.name = value; }
-        public string tag => GameObjectRef.tag;
 
         public T GetComponent<T>() => GameObjectRef.GetComponent<T>();
         public bool TryGetComponent<T>(out T component) => GameObjectRef.TryGetComponent(out component);

@@ -23,7 +23,6 @@ namespace UnityEngine
 
         public Transform transform => (Transform)Components[0];
         public int layer { get; set; }
-        public string tag { get; set; } = "Untagged";
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public Scene scene => new(transform.root.gameObject.OwnScene);

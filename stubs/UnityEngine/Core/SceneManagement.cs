@@ -118,7 +118,6 @@ namespace UnityEngine
     public class AsyncOperation
     {
         public bool isDone { get; private set; }
-        public float progress => isDone ? 1f : 0f;
         public event Action<AsyncOperation> completed;
 
         internal void Complete()

@@ -60,7 +60,7 @@ namespace UnityEngine
 
         private static GameObject CreateShell(GameObject source, Transform parent, Dictionary<object, object> map)
         {
-            var copy = new GameObject(source.name) { layer = source.layer, tag = source.tag };
+            var copy = new GameObject(source.name) { layer = source.layer };
             if (source.transform is RectTransform) copy.AddComponentCore(typeof(RectTransform));
             if (parent != null) copy.transform.SetParent(parent, false);
             if (!source.activeSelf) copy.SetActive(false);
