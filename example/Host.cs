@@ -31,8 +31,8 @@ namespace Example
 
         public IReadOnlyList<string> Log => _log;
 
-        static Host() => Application.logMessageReceived += (message, _, type) =>
-            _current?._log.Add(type == LogType.Log ? message : $"{type}: {message}\n{_}");
+        static Host() => Application.logMessageReceived += (message, stackTrace, type) =>
+            _current?._log.Add(type == LogType.Log ? message : $"{type}: {message}\n{stackTrace}");
 
         /// <summary>A fresh game: the boot scene is loaded and started in the first frame.</summary>
         public static Host Start()
