@@ -67,7 +67,9 @@ namespace Tests
             Assert.Equal("80/100", Shown());
             Do($"slide TimelineSlider {hit.Frame - 1}");
             Assert.Equal("100/100", Shown());
-            Assert.Equal(1f, playerBar.GetComponentsInChildren<Image>().Single(i => i.name == "SilentHealthBar").fillAmount);
+            float Fill(string name) => playerBar.GetComponentsInChildren<Image>().Single(i => i.name == name).fillAmount;
+            Assert.Equal(0.8f, Fill("HealthBar"));
+            Assert.Equal(1f, Fill("SilentHealthBar"));
         }
     }
 }

@@ -98,9 +98,10 @@ namespace Code.OfficeGame.BattleMode.Health.UI
             }
             else
             {
-                healthBar.fillAmount = viewPercent;
-                // The background bar is shown only when the predicted end health is lower, which
-                // marks upcoming loss; otherwise it is hidden.
+                // While the predicted end health is lower, the bar shows it and the background bar
+                // behind it the displayed health, so the band between them marks upcoming loss;
+                // otherwise the background bar is hidden.
+                healthBar.fillAmount = Mathf.Min(viewPercent, predPercent);
                 silentHealthBar.fillAmount = predictedEndHp.CurrentHealth < viewHp.CurrentHealth ? viewPercent : 0;
 
                 healthText.color = Color.white;
