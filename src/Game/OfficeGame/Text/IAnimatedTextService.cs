@@ -1,5 +1,4 @@
 using System.Threading;
-using Cysharp.Text;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 
@@ -12,34 +11,6 @@ namespace Code.Game.OfficeGame.Text
     {
         UniTask CreateAnimatedText(
             string text,
-            float letterLeadDuration,
-            float letterDissolveDuration,
-            float letterLifetime,
-            Color color,
-            Vector3 position, Quaternion rotation,
-            TextAppearType appearType       = TextAppearType.Dissolve,
-            TextDisappearType disappearType = TextDisappearType.Dissolve,
-            Vector2? textRectSize           = null,
-            float? letterDelay              = null,
-            TextBehaviourType behaviourType = TextBehaviourType.Steel,
-            CancellationToken ct = default);
-
-        UniTask CreateAnimatedText(
-            ref Utf16ValueStringBuilder textBuilder,
-            float letterLeadDuration,
-            float letterDissolveDuration,
-            float letterLifetime,
-            Color color,
-            Vector3 position, Quaternion rotation,
-            TextAppearType appearType       = TextAppearType.Dissolve,
-            TextDisappearType disappearType = TextDisappearType.Dissolve,
-            Vector2? textRectSize           = null,
-            float? letterDelay              = null,
-            TextBehaviourType behaviourType = TextBehaviourType.Steel,
-            CancellationToken ct = default);
-
-        UniTask CreateAnimatedTextFormat<T1>(
-            string format, T1 arg1,
             float letterLeadDuration,
             float letterDissolveDuration,
             float letterLifetime,
