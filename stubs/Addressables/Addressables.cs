@@ -35,8 +35,6 @@ namespace UnityEngine.AddressableAssets
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
-    public enum AsyncOperationStatus { None, Succeeded, Failed }
-
     internal sealed class AsyncOperation<TObject>
     {
         public readonly Task<TObject> Task;
@@ -51,8 +49,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         public bool IsValid() => Operation is { Released: false };
         public Task<TObject> Task => Operation.Task;
-        public AsyncOperationStatus Status => Operation.Task.IsCompletedSuccessfully ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
-        public TObject Result => Operation.Task.IsCompletedSuccessfully ? Operation.Task.Result : default;
     }
 }
 

@@ -4,19 +4,16 @@ using UnityEngine;
 
 namespace LitMotion
 {
-    public enum DelayType { FirstLoop, EveryLoop }
+    public enum DelayType { FirstLoop }
 
-    public enum Ease { Linear, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InBack, OutBack }
+    public enum Ease { Linear, InQuad, OutQuad, InCubic, OutCubic, InBack, OutBack }
 
-    /// <summary>Which clock a motion reads: Time.time, or Time.unscaledTime when it ignores the time scale.</summary>
+    /// <summary>Nothing scales time here, so every motion reads the one clock, Time.time, whatever its scheduler.</summary>
     public sealed class MotionScheduler
     {
-        public static readonly MotionScheduler Update = new(false);
-        public static readonly MotionScheduler UpdateIgnoreTimeScale = new(true);
+        public static readonly MotionScheduler UpdateIgnoreTimeScale = new();
 
-        private readonly bool _ignoreTimeScale;
-        private MotionScheduler(bool ignoreTimeScale) => _ignoreTimeScale = ignoreTimeScale;
-        internal float Now => _ignoreTimeScale ? Time.unscaledTime : Time.time;
+        private MotionScheduler() { }
     }
 
     public static class LMotion
@@ -36,7 +33,6 @@ namespace LitMotion
         private float _delay;
         private bool _skipValuesDuringDelay;
         private Ease _ease;
-        private MotionScheduler _scheduler;
 
         internal MotionBuilder(T from, T to, float duration, Func<T, T, float, T> lerp)
         {
@@ -47,7 +43,6 @@ namespace LitMotion
             _delay = 0f;
             _skipValuesDuringDelay = true;
             _ease = Ease.Linear;
-            _scheduler = MotionScheduler.Update;
         }
 
         public MotionBuilder<T> WithDelay(float delay, DelayType delayType = DelayType.FirstLoop, bool skipValuesDuringDelay = true)
@@ -65,17 +60,11 @@ namespace LitMotion
             return builder;
         }
 
-        public MotionBuilder<T> WithScheduler(MotionScheduler scheduler)
-        {
-            MotionBuilder<T> builder = this;
-            builder._scheduler = scheduler;
-            return builder;
-        }
+        public MotionBuilder<T> WithScheduler(MotionScheduler scheduler) => this;
 
         public MotionHandle Bind(Action<T> action) => MotionDispatcher.Add(new Motion<T>(_from, _to, _lerp, action)
         {
-            Duration = _duration, Delay = _delay, SkipValuesDuringDelay = _skipValuesDuringDelay, Ease = _ease,
-            Scheduler = _scheduler ?? MotionScheduler.Update
+            Duration = _duration, Delay = _delay, SkipValuesDuringDelay = _skipValuesDuringDelay, Ease = _ease
         });
     }
 
@@ -88,7 +77,6 @@ namespace LitMotion
         {
             Ease.InQuad => t * t,
             Ease.OutQuad => 1f - (1f - t) * (1f - t),
-            Ease.InOutQuad => t < 0.5f ? 2f * t * t : 1f - (-2f * t + 2f) * (-2f * t + 2f) / 2f,
             Ease.InCubic => t * t * t,
             Ease.OutCubic => 1f - (1f - t) * (1f - t) * (1f - t),
             Ease.InBack => C3 * t * t * t - C1 * t * t,

@@ -12,7 +12,6 @@ namespace LitMotion
         public float Start, Delay, Duration;
         public bool SkipValuesDuringDelay;
         public Ease Ease;
-        public MotionScheduler Scheduler;
         public bool Ended;
 
         /// <summary>Raised once when the motion ends; the argument is true when it completed, false when cancelled.</summary>
@@ -61,7 +60,7 @@ namespace LitMotion
         internal static MotionHandle Add(Motion motion)
         {
             motion.Id = ++_lastId;
-            motion.Start = motion.Scheduler.Now;
+            motion.Start = Time.time;
             Motions.Add(motion);
             ById.Add(motion.Id, motion);
             return new MotionHandle(motion.Id, _version);
@@ -85,7 +84,7 @@ namespace LitMotion
 
         private static void Step(Motion motion)
         {
-            float active = motion.Scheduler.Now - motion.Start - motion.Delay;
+            float active = Time.time - motion.Start - motion.Delay;
             try
             {
                 if (active < -PlayerLoopHelper.TimeTolerance)

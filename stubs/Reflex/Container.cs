@@ -55,7 +55,6 @@ namespace Reflex.Core
         }
 
         public T Resolve<T>() => (T)Resolve(typeof(T), "a Resolve call");
-        public object Resolve(Type type) => Resolve(type, "a Resolve call");
 
         /// <summary>Every binding of the contract, in registration order.</summary>
         public IEnumerable<T> All<T>() => (T[])All(typeof(T));

@@ -21,12 +21,10 @@ namespace TinyGoose.Tremble
         public BrushEntityAttribute(string name = null, string category = null, BrushType type = BrushType.Solid)
         {
             Name = name;
-            Category = category;
             Type = type;
         }
 
         public string Name { get; }
-        public string Category { get; }
         public BrushType Type { get; }
     }
 

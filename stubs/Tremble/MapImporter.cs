@@ -103,10 +103,7 @@ namespace TinyGoose.Tremble
 
         private static object Parse(string text, Type type)
         {
-            if (type == typeof(string)) return text;
-            if (type == typeof(bool)) return text.Trim() == "1" || text.Trim().Equals("true", StringComparison.OrdinalIgnoreCase);
             if (type.IsEnum) return Enum.Parse(type, text.Trim());
-            if (type == typeof(Vector3)) return ParseVector(text);
             return Convert.ChangeType(text.Trim(), type, CultureInfo.InvariantCulture);
         }
 

@@ -17,7 +17,6 @@ namespace Cysharp.Threading.Tasks
         private sealed class Timer
         {
             public float Start, Duration;
-            public bool Unscaled;
             public TaskCompletionSource Source;
             public CancellationTokenRegistration Registration;
         }
@@ -41,14 +40,8 @@ namespace Cysharp.Threading.Tasks
         internal static void OnCompleted(Task task, Action continuation)
         {
             if (task == null) Post(static state => ((Action)state)(), continuation);
-            else task.ContinueWith(static (_, state) => Guard((Action)state), continuation, CancellationToken.None,
+            else task.ContinueWith(static (_, state) => Engine.Guard((Action)state), continuation, CancellationToken.None,
                 TaskContinuationOptions.HideScheduler, Scheduler);
-        }
-
-        private static void Guard(Action action)
-        {
-            try { action(); }
-            catch (Exception e) { Debug.LogException(e); }
         }
 
         internal static Task AddYield(CancellationToken cancellationToken)
@@ -59,13 +52,14 @@ namespace Cysharp.Threading.Tasks
             return source.Task;
         }
 
-        internal static Task AddTimer(float duration, bool ignoreTimeScale, CancellationToken cancellationToken)
+        /// <summary>Nothing scales time here, so a timer that ignores the time scale reads the same clock.</summary>
+        internal static Task AddTimer(float duration, CancellationToken cancellationToken)
         {
             if (cancellationToken.IsCancellationRequested) return Task.FromCanceled(cancellationToken);
             var source = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
             Timers.Add(new Timer
             {
-                Start = Now(ignoreTimeScale), Duration = duration, Unscaled = ignoreTimeScale, Source = source,
+                Start = Time.time, Duration = duration, Source = source,
                 Registration = Cancelling(source, cancellationToken)
             });
             return source.Task;
@@ -73,8 +67,6 @@ namespace Cysharp.Threading.Tasks
 
         private static CancellationTokenRegistration Cancelling(TaskCompletionSource source, CancellationToken token) =>
             token.CanBeCanceled ? token.Register(() => source.TrySetCanceled(token)) : default;
-
-        private static float Now(bool unscaled) => unscaled ? Time.unscaledTime : Time.time;
 
         internal static void Run()
         {
@@ -88,7 +80,7 @@ namespace Cysharp.Threading.Tasks
             }
             foreach (Timer t in Timers.ToArray())
             {
-                if (Now(t.Unscaled) - t.Start < t.Duration - TimeTolerance && !t.Source.Task.IsCompleted) continue;
+                if (Time.time - t.Start < t.Duration - TimeTolerance && !t.Source.Task.IsCompleted) continue;
                 Timers.Remove(t);
                 t.Registration.Dispose();
                 t.Source.TrySetResult();

@@ -10,7 +10,7 @@ namespace Cysharp.Threading.Tasks
     public enum UniTaskStatus { Pending, Succeeded, Faulted, Canceled }
 
     /// <summary>Every timing is served by the one pump, PlayerLoopHelper.Run.</summary>
-    public enum PlayerLoopTiming { Initialization, EarlyUpdate, FixedUpdate, PreUpdate, Update, PreLateUpdate, PostLateUpdate }
+    public enum PlayerLoopTiming { Update }
 
     /// <summary>A null task is a task that already succeeded.</summary>
     [AsyncMethodBuilder(typeof(AsyncUniTaskMethodBuilder))]
@@ -23,14 +23,13 @@ namespace Cysharp.Threading.Tasks
         public UniTaskStatus Status => StatusOf(_task);
         public Awaiter GetAwaiter() => new(_task);
 
-        public static UniTask<T> FromResult<T>(T value) => new(Task.FromResult(value));
         public static UniTask Yield() => new(PlayerLoopHelper.AddYield(CancellationToken.None));
         public static UniTask Yield(PlayerLoopTiming timing, CancellationToken cancellationToken = default) =>
             new(PlayerLoopHelper.AddYield(cancellationToken));
 
         public static UniTask WaitForSeconds(float duration, bool ignoreTimeScale = false,
             PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default) =>
-            new(PlayerLoopHelper.AddTimer(duration, ignoreTimeScale, cancellationToken));
+            new(PlayerLoopHelper.AddTimer(duration, cancellationToken));
 
         /// <summary>Succeeds once the token is cancelled; a token that can never be cancelled never completes.</summary>
         public static UniTask WaitUntilCanceled(CancellationToken cancellationToken)
@@ -40,8 +39,6 @@ namespace Cysharp.Threading.Tasks
             cancellationToken.Register(() => source.TrySetResult());
             return new UniTask(source.Task);
         }
-
-        public void Forget() => LogFaults(_task);
 
         /// <summary>True when the task was cancelled; any other exception still throws.</summary>
         public UniTask<bool> SuppressCancellationThrow()
@@ -92,7 +89,6 @@ namespace Cysharp.Threading.Tasks
         private readonly Task<T> _task;
         internal UniTask(Task<T> task) => _task = task;
 
-        public UniTaskStatus Status => UniTask.StatusOf(_task);
         public Awaiter GetAwaiter() => new(_task);
 
         public readonly struct Awaiter : ICriticalNotifyCompletion

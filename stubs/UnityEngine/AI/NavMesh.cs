@@ -2,7 +2,6 @@
 // colliders on the Environment layer, read from the scenes as they are now. Paths are straight lines; a line that
 // leaves the walkable area has no complete path.
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine.AI
 {
@@ -13,7 +12,7 @@ namespace UnityEngine.AI
         public bool hit;
     }
 
-    public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
+    public enum NavMeshPathStatus { PathComplete, PathInvalid }
 
     public sealed class NavMeshPath
     {
@@ -41,25 +40,18 @@ namespace UnityEngine.AI
             return hit.hit;
         }
 
-        /// <summary>True when the straight line from source to target leaves the walkable area; hit is where it
-        /// leaves, or the target when it does not.</summary>
+        /// <summary>True when the straight line from source to target leaves the walkable area; the callers discard
+        /// the hit, so it is left empty.</summary>
         public static bool Raycast(Vector3 sourcePosition, Vector3 targetPosition, out NavMeshHit hit, int areaMask)
         {
+            hit = default;
             List<BoxCollider> surfaces = Surfaces();
-            float length = Vector3.Distance(sourcePosition, targetPosition);
-            int steps = Mathf.Max(1, Mathf.CeilToInt(length / SampleSpacing));
-            Vector3 last = sourcePosition;
+            int steps = Mathf.Max(1, Mathf.CeilToInt(Vector3.Distance(sourcePosition, targetPosition) / SampleSpacing));
             for (int i = 0; i <= steps; i++)
             {
                 Vector3 point = Vector3.Lerp(sourcePosition, targetPosition, (float)i / steps);
-                if (!surfaces.Exists(s => IsOnTop(s, point)))
-                {
-                    hit = new NavMeshHit { position = last, distance = Vector3.Distance(sourcePosition, last), hit = true };
-                    return true;
-                }
-                last = point;
+                if (!surfaces.Exists(s => IsOnTop(s, point))) return true;
             }
-            hit = new NavMeshHit { position = targetPosition, distance = length };
             return false;
         }
 
@@ -75,9 +67,8 @@ namespace UnityEngine.AI
         {
             int environment = LayerMask.NameToLayer("Environment");
             var surfaces = new List<BoxCollider>();
-            foreach (GameObject root in SceneManager.AllRootObjects())
-                foreach (BoxCollider c in root.GetComponentsInChildren<BoxCollider>())
-                    if (c.enabled && !c.isTrigger && c.gameObject.layer == environment) surfaces.Add(c);
+            foreach (BoxCollider c in Object.FindObjectsByType<BoxCollider>(FindObjectsInactive.Exclude, FindObjectsSortMode.None))
+                if (c.enabled && !c.isTrigger && c.gameObject.layer == environment) surfaces.Add(c);
             return surfaces;
         }
 

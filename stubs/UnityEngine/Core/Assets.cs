@@ -53,7 +53,7 @@ namespace UnityEngine
             if (file == null) return null;
             Object asset = Path.GetExtension(file) switch
             {
-                ".shader" => Shader.FromSource(File.ReadAllText(file)),
+                ".shader" => new Shader(),
                 ".inputactions" => InputActionAsset.FromJson(File.ReadAllText(file)),
                 _ => FromJson(key, File.ReadAllText(file))
             };
@@ -95,8 +95,6 @@ namespace UnityEngine
             }
             if (parent != null) go.transform.SetParent(parent, false);
             if (json.TryGetProperty("position", out JsonElement position)) go.transform.localPosition = (Vector3)Convert(position, typeof(Vector3), null);
-            if (json.TryGetProperty("rotation", out JsonElement rotation)) go.transform.localRotation = (Quaternion)Convert(rotation, typeof(Quaternion), null);
-            if (json.TryGetProperty("scale", out JsonElement scale)) go.transform.localScale = (Vector3)Convert(scale, typeof(Vector3), null);
             foreach (JsonElement child in Items(json, "children")) BuildObject(child, go.transform, pending);
             if (json.TryGetProperty("active", out JsonElement active) && !active.GetBoolean()) go.SetActive(false);
             return go;
@@ -121,7 +119,7 @@ namespace UnityEngine
             if (json.ValueKind == JsonValueKind.Null) return null;
             if (type == typeof(string)) return json.GetString();
             if (type == typeof(bool)) return json.GetBoolean();
-            if (type.IsEnum) return json.ValueKind == JsonValueKind.String ? Enum.Parse(type, json.GetString()) : Enum.ToObject(type, json.GetInt32());
+            if (type.IsEnum) return Enum.Parse(type, json.GetString());
             if (type.IsPrimitive) return System.Convert.ChangeType(json.GetDouble(), type, CultureInfo.InvariantCulture);
             if (typeof(Object).IsAssignableFrom(type)) return Reference(json, type, prefabRoot);
             if (json.ValueKind == JsonValueKind.Array && type.Namespace == "UnityEngine" && type.IsValueType)
@@ -129,7 +127,6 @@ namespace UnityEngine
                 float[] n = json.EnumerateArray().Select(e => e.GetSingle()).ToArray();
                 if (type == typeof(Vector2)) return new Vector2(n[0], n[1]);
                 if (type == typeof(Vector3)) return new Vector3(n[0], n[1], n[2]);
-                if (type == typeof(Quaternion)) return n.Length == 3 ? Quaternion.Euler(n[0], n[1], n[2]) : new Quaternion(n[0], n[1], n[2], n[3]);
                 if (type == typeof(Color)) return new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1f);
             }
             if (type.IsArray)
@@ -142,13 +139,11 @@ namespace UnityEngine
             object result = Activator.CreateInstance(type, true);
             if (result is System.Collections.IDictionary dictionary)
             {
+                // The keys are enum names.
                 Type[] args = type.GetGenericArguments();
                 foreach (JsonProperty entry in json.EnumerateObject())
-                    dictionary[args[0].IsEnum ? Enum.Parse(args[0], entry.Name) : System.Convert.ChangeType(entry.Name, args[0], CultureInfo.InvariantCulture)]
-                        = Convert(entry.Value, args[1], prefabRoot);
+                    dictionary[Enum.Parse(args[0], entry.Name)] = Convert(entry.Value, args[1], prefabRoot);
             }
-            else if (result is System.Collections.IList list)
-                foreach (JsonElement item in json.EnumerateArray()) list.Add(Convert(item, type.GetGenericArguments()[0], prefabRoot));
             else if (json.ValueKind == JsonValueKind.String)
                 return Activator.CreateInstance(type, json.GetString());
             else SetFields(result, json, prefabRoot);

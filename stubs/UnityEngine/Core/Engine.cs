@@ -45,7 +45,7 @@ namespace UnityEngine
             SceneManager.ProcessPendingLoads();
             while (InputQueue.Count > 0) Guard(InputQueue.Dequeue());
             Physics.StepFrame();
-            List<MonoBehaviour> behaviours = ActiveBehaviours();
+            MonoBehaviour[] behaviours = ActiveBehaviours();
             foreach (MonoBehaviour b in behaviours)
                 if (!b.Started && IsRunning(b)) { b.Started = true; SendMessage(b, "Start"); }
             foreach (MonoBehaviour b in behaviours)
@@ -90,13 +90,8 @@ namespace UnityEngine
 
         private static bool IsRunning(MonoBehaviour b) => !b.IsDestroyed && b.enabled && b.gameObject.activeInHierarchy;
 
-        private static List<MonoBehaviour> ActiveBehaviours()
-        {
-            var list = new List<MonoBehaviour>();
-            foreach (GameObject root in SceneManager.AllRootObjects())
-                list.AddRange(root.GetComponentsInChildren<MonoBehaviour>());
-            return list;
-        }
+        private static MonoBehaviour[] ActiveBehaviours() =>
+            Object.FindObjectsByType<MonoBehaviour>(FindObjectsInactive.Exclude, FindObjectsSortMode.None);
 
         /// <summary>Calls a message method of any visibility, if the behaviour declares one; an exception is logged and
         /// the frame goes on, as in the engine.</summary>
@@ -116,7 +111,7 @@ namespace UnityEngine
             return null;
         }
 
-        private static void Guard(Action action)
+        internal static void Guard(Action action)
         {
             try { action(); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }

@@ -11,8 +11,6 @@ namespace UnityEngine
         internal SceneData OwnScene; // set on roots; null for asset templates
         private bool _activeSelf = true;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -25,7 +23,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public Scene scene => new(transform.root.gameObject.OwnScene);
         internal SceneData SceneData => transform.root.gameObject.OwnScene;
 
         public void SetActive(bool value)

@@ -11,31 +11,28 @@ namespace UnityEngine
         public const float FrameDelta = 1f / 60f;
 
         // Summed in double so that long runs do not drift from whole frames.
-        private static double _time, _unscaledTime;
+        private static double _time;
 
         public static int frameCount { get; private set; }
         public static float time => (float)_time;
-        public static float unscaledTime => (float)_unscaledTime;
-        public static float deltaTime => FrameDelta * timeScale;
+        /// <summary>Nothing scales time here, so the unscaled clock is the same clock.</summary>
+        public static float unscaledTime => (float)_time;
         public static float unscaledDeltaTime => FrameDelta;
-        public static float timeScale { get; set; } = 1f;
 
         internal static void Advance()
         {
             frameCount++;
-            _time += (double)FrameDelta * timeScale;
-            _unscaledTime += FrameDelta;
+            _time += FrameDelta;
         }
 
         internal static void Reset()
         {
             frameCount = 0;
-            _time = _unscaledTime = 0d;
-            timeScale = 1f;
+            _time = 0d;
         }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Application
     {

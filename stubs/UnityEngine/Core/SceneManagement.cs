@@ -22,7 +22,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) => Data = data;
         public string name => Data?.Name;
         public bool isLoaded => Data is { IsLoaded: true };
-        public bool IsValid() => Data != null;
         public GameObject[] GetRootGameObjects() => Data?.Roots.ToArray() ?? Array.Empty<GameObject>();
     }
 

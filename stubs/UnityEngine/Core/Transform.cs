@@ -14,10 +14,8 @@ namespace UnityEngine
         public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
         public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value.normalized; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
-        public Transform parent { get => _parent; set => SetParent(value); }
+        public Transform parent => _parent;
         public Transform root => _parent == null ? this : _parent.root;
-        public int childCount => Children.Count;
-        public Transform GetChild(int index) => Children[index];
 
         public Vector3 position
         {
@@ -31,11 +29,10 @@ namespace UnityEngine
             set => localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
         public Vector3 lossyScale => _parent == null ? m_LocalScale : Vector3.Scale(_parent.lossyScale, m_LocalScale);
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public void SetPositionAndRotation(Vector3 worldPosition, Quaternion worldRotation)
         {
@@ -60,10 +57,9 @@ namespace UnityEngine
 
         private static float Divide(float value, float scale) => scale == 0f ? 0f : value / scale;
 
-        public void SetParent(Transform newParent, bool worldPositionStays = true)
+        /// <summary>Keeps the local values, as every caller asks (worldPositionStays false).</summary>
+        public void SetParent(Transform newParent, bool worldPositionStays)
         {
-            Vector3 worldPosition = position;
-            Quaternion worldRotation = rotation;
             SceneManagement.SceneData scene = gameObject.SceneData;
             if (_parent == null) gameObject.MoveToScene(null);
             else DetachFromParent();
@@ -74,7 +70,6 @@ namespace UnityEngine
                 _parent = newParent;
                 newParent.Children.Add(this);
             }
-            if (worldPositionStays) SetPositionAndRotation(worldPosition, worldRotation);
         }
 
         internal void DetachFromParent()

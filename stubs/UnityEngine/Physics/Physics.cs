@@ -3,7 +3,6 @@
 // Physics.autoSyncTransforms off. There are no rigidbodies and no collision response.
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -12,10 +11,8 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
-        public Vector3 normal;
         public float distance;
         public Collider collider;
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     public class Collider : Component
@@ -44,15 +41,12 @@ namespace UnityEngine
 
         public const int DefaultRaycastLayers = ~(1 << 2);
 
-        public static bool queriesHitTriggers { get; set; } = true;
-
         /// <summary>Takes the current transforms of every active collider in the loaded scenes.</summary>
         public static void SyncTransforms()
         {
             Synced.Clear();
-            foreach (GameObject root in SceneManager.AllRootObjects())
-                foreach (BoxCollider c in root.GetComponentsInChildren<BoxCollider>())
-                    if (c.enabled) Synced.Add((c, WorldBox(c)));
+            foreach (BoxCollider c in Object.FindObjectsByType<BoxCollider>(FindObjectsInactive.Exclude, FindObjectsSortMode.None))
+                if (c.enabled) Synced.Add((c, WorldBox(c)));
         }
 
         /// <summary>A step syncs the colliders and sends the trigger messages; nothing moves by itself.</summary>
@@ -86,8 +80,8 @@ namespace UnityEngine
             Vector3 dir = direction.normalized;
             var hits = new List<RaycastHit>();
             foreach (var (collider, box) in Candidates(layerMask, queryTriggerInteraction))
-                if (RayBox(origin, dir, box, out float distance, out Vector3 normal) && distance <= maxDistance)
-                    hits.Add(new RaycastHit { point = origin + dir * distance, normal = normal, distance = distance, collider = collider });
+                if (RayBox(origin, dir, box, out float distance) && distance <= maxDistance)
+                    hits.Add(new RaycastHit { point = origin + dir * distance, distance = distance, collider = collider });
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             int count = Mathf.Min(hits.Count, results.Length);
             for (int i = 0; i < count; i++) results[i] = hits[i];
@@ -107,9 +101,10 @@ namespace UnityEngine
             return count;
         }
 
+        /// <summary>UseGlobal hits triggers, as the engine's default setting does.</summary>
         private static IEnumerable<(BoxCollider, Box)> Candidates(int layerMask, QueryTriggerInteraction query)
         {
-            bool hitTriggers = query == QueryTriggerInteraction.Collide || (query == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
+            bool hitTriggers = query != QueryTriggerInteraction.Ignore;
             return Synced.Where(s => !s.collider.IsDestroyed && (layerMask & (1 << s.collider.gameObject.layer)) != 0
                                      && (hitTriggers || !s.collider.isTrigger));
         }
@@ -152,16 +147,14 @@ namespace UnityEngine
             };
         }
 
-        private static bool RayBox(Vector3 origin, Vector3 dir, Box box, out float distance, out Vector3 normal)
+        private static bool RayBox(Vector3 origin, Vector3 dir, Box box, out float distance)
         {
             Quaternion inverse = Quaternion.Inverse(box.Rotation);
             Vector3 o = inverse * (origin - box.Center), d = inverse * dir;
             float[] oc = { o.x, o.y, o.z }, dc = { d.x, d.y, d.z }, h = { box.Half.x, box.Half.y, box.Half.z };
             float near = float.NegativeInfinity, far = float.PositiveInfinity;
             int axis = -1;
-            float sign = 0f;
             distance = 0f;
-            normal = Vector3.zero;
             for (int i = 0; i < 3; i++)
             {
                 if (Mathf.Abs(dc[i]) < 1e-8f)
@@ -171,13 +164,11 @@ namespace UnityEngine
                 }
                 float t1 = (-h[i] - oc[i]) / dc[i], t2 = (h[i] - oc[i]) / dc[i];
                 float enter = Mathf.Min(t1, t2), exit = Mathf.Max(t1, t2);
-                if (enter > near) { near = enter; axis = i; sign = dc[i] > 0 ? -1f : 1f; }
+                if (enter > near) { near = enter; axis = i; }
                 far = Mathf.Min(far, exit);
                 if (near > far) return false;
             }
             if (axis < 0 || near < 0f) return false;
-            var local = new Vector3(axis == 0 ? sign : 0f, axis == 1 ? sign : 0f, axis == 2 ? sign : 0f);
-            normal = box.Rotation * local;
             distance = near;
             return true;
         }

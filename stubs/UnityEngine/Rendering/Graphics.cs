@@ -1,8 +1,6 @@
 // Stand-in for UnityEngine.Graphics: immediate draws are recorded per frame for the host's screen; nothing is rasterized.
 using System;
 using System.Collections.Generic;
-using UnityEngine.Rendering;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -25,18 +23,12 @@ namespace UnityEngine
             _current.Add(new DrawCall(mesh, matrix, material, properties?.Copy()));
         }
 
-        /// <summary>The end of the frame: every active, enabled camera renders, through Camera.onPreCull with the
-        /// built-in pipeline or once through RenderPipelineManager.beginContextRendering with a pipeline set.</summary>
+        /// <summary>The end of the frame: every active, enabled camera renders through Camera.onPreCull, as with the
+        /// built-in pipeline, the only one here.</summary>
         internal static void Render()
         {
-            var cameras = new List<Camera>();
-            foreach (GameObject root in SceneManager.AllRootObjects())
-                foreach (Camera camera in root.GetComponentsInChildren<Camera>())
-                    if (camera.isActiveAndEnabled) cameras.Add(camera);
-            if (GraphicsSettings.currentRenderPipeline == null)
-                foreach (Camera camera in cameras) Guard(() => Camera.onPreCull?.Invoke(camera));
-            else if (cameras.Count > 0)
-                Guard(() => RenderPipelineManager.BeginContextRendering(cameras));
+            foreach (Camera camera in Object.FindObjectsByType<Camera>(FindObjectsInactive.Exclude, FindObjectsSortMode.None))
+                if (camera.isActiveAndEnabled) Engine.Guard(() => Camera.onPreCull?.Invoke(camera));
             LastFrameDrawCalls = _current;
             _current = new List<DrawCall>();
         }
@@ -45,12 +37,6 @@ namespace UnityEngine
         {
             _current = new List<DrawCall>();
             LastFrameDrawCalls = Array.Empty<DrawCall>();
-        }
-
-        private static void Guard(Action render)
-        {
-            try { render(); }
-            catch (Exception e) { Debug.LogException(e); }
         }
     }
 }

@@ -9,8 +9,6 @@ namespace UnityEngine
 
         public Material(Shader shader) => m_Shader = shader;
         private Material() { } // material assets loaded from data
-
-        public Shader shader { get => m_Shader; set => m_Shader = value; }
     }
 
     public sealed class MaterialPropertyBlock

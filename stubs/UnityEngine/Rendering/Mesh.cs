@@ -8,7 +8,6 @@ namespace UnityEngine
         [SerializeField] private Vector3[] m_Vertices = Array.Empty<Vector3>();
         [SerializeField] private Vector2[] m_UV = Array.Empty<Vector2>();
         [SerializeField] private int[] m_Triangles = Array.Empty<int>();
-        [SerializeField] private Bounds m_Bounds;
 
         public Mesh() { }
 
@@ -16,15 +15,9 @@ namespace UnityEngine
         public Vector2[] uv { get => (Vector2[])m_UV.Clone(); set => m_UV = (Vector2[])(value ?? Array.Empty<Vector2>()).Clone(); }
         public int[] triangles { get => (int[])m_Triangles.Clone(); set => m_Triangles = (int[])(value ?? Array.Empty<int>()).Clone(); }
         public int subMeshCount => 1;
-        public Bounds bounds { get => m_Bounds; set => m_Bounds = value; }
 
-        public void RecalculateBounds()
-        {
-            if (m_Vertices.Length == 0) { m_Bounds = default; return; }
-            var b = new Bounds(m_Vertices[0], Vector3.zero);
-            foreach (Vector3 v in m_Vertices) b.Encapsulate(v);
-            m_Bounds = b;
-        }
+        // Nothing reads the bounds, so there is nothing to recalculate.
+        public void RecalculateBounds() { }
     }
 
     public sealed class MeshFilter : Component

@@ -1,10 +1,11 @@
-// Stand-in for UnityEngine.Rendering's pipeline hooks: the current pipeline asset and the per-frame render event.
+// Stand-in for UnityEngine.Rendering's pipeline hooks: no pipeline is ever set, so the built-in one renders and the
+// pipeline's render event never fires.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { Off, On }
 
     public struct ScriptableRenderContext { }
 
@@ -13,13 +14,11 @@ namespace UnityEngine.Rendering
     public static class GraphicsSettings
     {
         /// <summary>Null means the built-in pipeline, which calls Camera.onPreCull.</summary>
-        public static RenderPipelineAsset currentRenderPipeline { get; set; }
+        public static RenderPipelineAsset currentRenderPipeline => null;
     }
 
     public static class RenderPipelineManager
     {
-        public static event Action<ScriptableRenderContext, List<Camera>> beginContextRendering;
-
-        internal static void BeginContextRendering(List<Camera> cameras) => beginContextRendering?.Invoke(default, cameras);
+        public static event Action<ScriptableRenderContext, List<Camera>> beginContextRendering { add { } remove { } }
     }
 }

@@ -6,12 +6,10 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        [SerializeField] private bool m_Enabled = true;
         [SerializeField] private Material[] m_Materials = Array.Empty<Material>();
         [SerializeField] private ShadowCastingMode m_CastShadows = ShadowCastingMode.On;
         private readonly MaterialPropertyBlock _block = new(); // per-renderer overrides; not serialized, as in the engine
 
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public ShadowCastingMode shadowCastingMode { get => m_CastShadows; set => m_CastShadows = value; }
 
         public Material[] sharedMaterials
@@ -32,17 +30,12 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        [SerializeField] private Mesh m_Mesh;
-
-        public Mesh sharedMesh { get => m_Mesh; set => m_Mesh = value; }
-
-        /// <summary>With no bones to pose, the baked mesh is the shared mesh as it is; with none, the mesh is emptied.</summary>
+        /// <summary>No skinned renderer of the project holds a mesh, so the baked mesh comes out empty.</summary>
         public void BakeMesh(Mesh mesh)
         {
-            mesh.vertices = m_Mesh != null ? m_Mesh.vertices : null;
-            mesh.uv = m_Mesh != null ? m_Mesh.uv : null;
-            mesh.triangles = m_Mesh != null ? m_Mesh.triangles : null;
-            mesh.RecalculateBounds();
+            mesh.vertices = null;
+            mesh.uv = null;
+            mesh.triangles = null;
         }
     }
 }

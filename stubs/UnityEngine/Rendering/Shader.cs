@@ -11,20 +11,10 @@ namespace UnityEngine
         private static readonly Regex Declaration = new(@"^\s*Shader\s+""([^""]*)""", RegexOptions.Multiline);
         private static readonly Dictionary<string, Shader> Found = new();
         private static Dictionary<string, string> _keysByName;
-        private string _declaredName;
 
-        private Shader() { }
-
-        /// <summary>The declared name, which the asset loader's file name does not replace.</summary>
-        public override string name { get => _declaredName ?? base.name; set => base.name = value; }
+        internal Shader() { }
 
         public static int PropertyToID(string name) => Animator.StringToHash(name);
-
-        internal static Shader FromSource(string source)
-        {
-            Match match = Declaration.Match(source);
-            return new Shader { _declaredName = match.Success ? match.Groups[1].Value : null };
-        }
 
         /// <summary>Looks through the *.shader files under Assets for the first one declaring the name; the file is
         /// loaded as an asset, so Find and a reference by key give the same shader.</summary>
@@ -33,10 +23,7 @@ namespace UnityEngine
             if (name == null) return null;
             if (Found.TryGetValue(name, out Shader cached)) return cached;
             _keysByName ??= IndexShaderFiles();
-            Shader shader = null;
-            if (_keysByName.TryGetValue(name, out string key))
-                shader = AssetDatabase.Load(key) as Shader ?? FromSource(File.ReadAllText(Path.Combine(AssetDatabase.Root, key + ".shader")));
-            return Found[name] = shader;
+            return Found[name] = _keysByName.TryGetValue(name, out string key) ? AssetDatabase.Load(key) as Shader : null;
         }
 
         private static Dictionary<string, string> IndexShaderFiles()
