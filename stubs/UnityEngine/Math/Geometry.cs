@@ -24,5 +24,6 @@ namespace UnityEngine
         public static void InitState(int seed) => s_rng = new global::System.Random(seed);
 
         public static float Range(float minInclusive, float maxInclusive) =>
-            minInclusive + (float)s_rng.NextDouble() * (maxInclusive - minInclusive);    }
+            minInclusive + (float)s_rng.NextDouble() * (maxInclusive - minInclusive);
+    }
 }
