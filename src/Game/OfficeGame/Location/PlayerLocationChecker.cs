@@ -33,15 +33,19 @@ namespace Code.Game.OfficeGame.Location
 
             Debug.Log("Exited " + segment.segment.locationID);
 
-            // Leaving a segment that is not the current one, such as an overlap already left,
-            // changes nothing.
+            // Leaving a segment that is not the current one changes nothing, except that a
+            // previous segment once left can no longer be restored.
             if (_currentSegment != segment.segment)
+            {
+                if (_previousSegment == segment.segment)
+                    _previousSegment = null;
                 return;
+            }
 
-            // Swapping returns to the previous segment and keeps the one just left as previous.
-            var tmp = _currentSegment;
+            // Returns to the previous segment; the one just left is not kept, since leaving the
+            // restored segment must not bring it back.
             _currentSegment = _previousSegment;
-            _previousSegment = tmp;
+            _previousSegment = null;
         }
     }
 }
