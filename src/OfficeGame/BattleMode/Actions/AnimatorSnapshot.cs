@@ -184,11 +184,6 @@ namespace Code.OfficeGame.BattleMode.Actions
 
                 else
                 {
-                    // Floored so the final Update always advances, even at the very start of a
-                    // transition.
-                    float elapsedTransitionTime =
-                        Mathf.Max(0.0001f, snap.ElapsedTransitionTime);
-
                     float fromNormalizedTime =
                         snap.NormalizedTime * snap.StateLength;
 
@@ -196,43 +191,27 @@ namespace Code.OfficeGame.BattleMode.Actions
                         snap.NextNormalizedTime *
                         snap.NextStateLength;
 
-                    // Both states are rewound by the elapsed transition time so the last update
-                    // lands each at its captured time.
-                    float fromPrior =
-                        Mathf.Max(
-                            0f,
-                            fromNormalizedTime -
-                            elapsedTransitionTime
-                        );
-
-                    float toPrior =
-                        Mathf.Max(
-                            0f,
-                            toNormalizedTime -
-                            elapsedTransitionTime
-                        );
-
                     targetAnimator.CrossFadeInFixedTime(
                         snap.FullPathHash,
                         0f,
                         i,
-                        fromPrior
+                        fromNormalizedTime
                     );
 
                     targetAnimator.Update(0f);
 
+                    // The crossfade starts at its captured blend point, so no Update has to advance
+                    // it; one that did would also advance the layers restored before this one. For
+                    // example 0.2 s into a 0.5 s fade gives a 40% blend.
                     targetAnimator.CrossFadeInFixedTime(
                         snap.NextFullPathHash,
                         snap.TotalTransitionDuration,
                         i,
-                        toPrior
+                        toNormalizedTime,
+                        snap.ElapsedTransitionTime / snap.TotalTransitionDuration
                     );
 
-                    // Advances the crossfade back to its captured blend point. For example 0.2 s
-                    // into a 0.5 s fade gives a 40% blend.
-                    targetAnimator.Update(
-                        elapsedTransitionTime
-                    );
+                    targetAnimator.Update(0f);
                 }
             }
             // Set after the updates, since root motion during those updates may have moved the
