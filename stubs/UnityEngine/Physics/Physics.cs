@@ -64,28 +64,16 @@ namespace UnityEngine
             _touching = new HashSet<(Collider, Collider)>();
         }
 
+        /// <summary>The nearest hit; a ray that starts inside a box does not hit it.</summary>
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
             int layerMask = -1, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            var hits = new RaycastHit[1];
-            bool any = RaycastNonAlloc(origin, direction, hits, maxDistance, layerMask, queryTriggerInteraction) > 0;
-            hitInfo = hits[0];
-            return any;
-        }
-
-        /// <summary>Hits are sorted nearest first; a ray that starts inside a box does not hit it.</summary>
-        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance = float.PositiveInfinity,
-            int layerMask = -1, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
             Vector3 dir = direction.normalized;
-            var hits = new List<RaycastHit>();
+            hitInfo = default;
             foreach (var (collider, box) in Candidates(layerMask, queryTriggerInteraction))
-                if (RayBox(origin, dir, box, out float distance) && distance <= maxDistance)
-                    hits.Add(new RaycastHit { point = origin + dir * distance, distance = distance, collider = collider });
-            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
-            int count = Mathf.Min(hits.Count, results.Length);
-            for (int i = 0; i < count; i++) results[i] = hits[i];
-            return count;
+                if (RayBox(origin, dir, box, out float distance) && distance <= maxDistance && (hitInfo.collider == null || distance < hitInfo.distance))
+                    hitInfo = new RaycastHit { point = origin + dir * distance, distance = distance, collider = collider };
+            return hitInfo.collider != null;
         }
 
         public static int OverlapBoxNonAlloc(Vector3 center, Vector3 halfExtents, Collider[] results, Quaternion orientation,

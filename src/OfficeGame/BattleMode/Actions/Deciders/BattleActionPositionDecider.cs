@@ -28,7 +28,6 @@ namespace Code.OfficeGame.BattleMode.Actions.Deciders
 		private PlayerDecisionMarker _playerDecisionMarker;
 		private PlayerDecisionMarker _playerLockedDecisionMarker;
 		private bool _rotationChanging = false;
-		private RaycastHit[] _hitBuffer = new RaycastHit[1];
 		private Vector3 _lastViewedPosition = Vector3.zero;
 
 		public BattleActionPositionDecider(CameraStateMachine cameraStateMachine, IInputService inputService,
@@ -137,19 +136,15 @@ namespace Code.OfficeGame.BattleMode.Actions.Deciders
 			Vector3 cameraPosition = _cameraStateMachine.Camera.transform.position;
 			Vector3 cameraForward = _cameraStateMachine.Camera.transform.forward;
 
-			// The one-slot buffer keeps only a single hit and allocates nothing per mouse move.
-			int hitCount = Physics.RaycastNonAlloc(
+			// Raycast gives the nearest hit, so a surface behind another is never picked.
+			if (!Physics.Raycast(
 				cameraPosition,
 				cameraForward,
-				_hitBuffer,
+				out RaycastHit hit,
 				float.PositiveInfinity,
 				_navMeshMask
-			);
-
-			if (hitCount == 0)
+			))
 				return;
-
-			RaycastHit hit = _hitBuffer[0];
 
 			// While rotating, the marker stays put and the facing points from the last viewed
 			// point toward the cursor; for example last (2,0,2) and hit (2,0,5) face along +Z.
@@ -164,6 +159,10 @@ namespace Code.OfficeGame.BattleMode.Actions.Deciders
 				// Flattening keeps the facing horizontal so the character does not tilt toward
 				// raised ground.
 				result.y = 0;
+				// A hit straight above or below the last viewed point gives no direction, so the
+				// facing already chosen is kept.
+				if (result == Vector3.zero)
+					return;
 
 				_targetRotation = Quaternion.LookRotation(result.normalized, Vector3.up);
 				_playerDecisionMarker.transform.rotation = _targetRotation;

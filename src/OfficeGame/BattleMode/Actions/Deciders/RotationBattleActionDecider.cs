@@ -27,7 +27,6 @@ namespace Code.OfficeGame.BattleMode.Actions.Deciders
 		private PlayerDecisionMarker _playerDecisionMarker;
 		private PlayerDecisionMarker _playerLockedDecisionMarker;
 		private Vector3 _entityPosition;
-		private RaycastHit[] _hitBuffer = new RaycastHit[1];
 
 		public RotationBattleActionDecider(CameraStateMachine cameraStateMachine, IInputService inputService,
 			MarkerManager markerManager)
@@ -95,6 +94,8 @@ namespace Code.OfficeGame.BattleMode.Actions.Deciders
 			_playerLockedDecisionMarker = _markerManager.GetMarkerInstance();
 			_playerDecisionMarker = _markerManager.GetMarkerInstance();
 			_playerDecisionMarker.Toggle(true);
+			// A facing selected in an earlier decision is not carried over.
+			_chosenRotation = default;
 			// Start from the entity's current pose so the default answer is not to turn.
 			_targetRotation = entityProperties.KinematicCharacterMotor.TransientRotation;
 			// Stored once at mount; moving the entity during the decision does not update it.
@@ -121,26 +122,23 @@ namespace Code.OfficeGame.BattleMode.Actions.Deciders
 			Vector3 cameraPosition = _cameraStateMachine.Camera.transform.position;
 			Vector3 cameraForward = _cameraStateMachine.Camera.transform.forward;
 
-			int hitCount = Physics.RaycastNonAlloc(
+			if (!Physics.Raycast(
 				cameraPosition,
 				cameraForward,
-				_hitBuffer,
+				out RaycastHit hit,
 				float.PositiveInfinity,
 				_navMeshMask
-			);
-
-			// A zero entity position is treated as unset and the marker is not updated.
-			if (hitCount == 0 || _entityPosition == Vector3.zero)
+			))
 				return;
-
-			RaycastHit hit = _hitBuffer[0];
 
 			Vector3 flatTarget = hit.point;
 			// The hit point is lifted to the entity's height so the facing stays level.
 			flatTarget.y = _entityPosition.y;
 
-			// If the cursor is exactly over the entity this is zero and gives no usable direction.
 			Vector3 dir = flatTarget - _entityPosition;
+			// A hit right over the entity gives no direction, so the hovered facing is kept.
+			if (dir == Vector3.zero)
+				return;
 			
 			_targetRotation = Quaternion.LookRotation(dir.normalized, Vector3.up);
 			_playerDecisionMarker.transform.rotation = _targetRotation;
