@@ -137,14 +137,7 @@ namespace UnityEngine
                 return array;
             }
             object result = Activator.CreateInstance(type, true);
-            if (result is System.Collections.IDictionary dictionary)
-            {
-                // The keys are enum names.
-                Type[] args = type.GetGenericArguments();
-                foreach (JsonProperty entry in json.EnumerateObject())
-                    dictionary[Enum.Parse(args[0], entry.Name)] = Convert(entry.Value, args[1], prefabRoot);
-            }
-            else if (json.ValueKind == JsonValueKind.String)
+            if (json.ValueKind == JsonValueKind.String)
                 return Activator.CreateInstance(type, json.GetString());
             else SetFields(result, json, prefabRoot);
             return result;

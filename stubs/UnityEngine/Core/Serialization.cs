@@ -13,7 +13,7 @@ namespace UnityEngine
         private static readonly ConcurrentDictionary<Type, FieldInfo[]> Cache = new();
 
         /// <summary>Public fields and [SerializeField] ones, not static, readonly or [NonSerialized], of a type the
-        /// serializer can hold. Dictionaries are held too: the project keeps per-part tables in them.</summary>
+        /// serializer can hold; as in the engine, no dictionary.</summary>
         public static FieldInfo[] Of(Type type) => Cache.GetOrAdd(type, t =>
         {
             var fields = new List<FieldInfo>();
@@ -31,12 +31,7 @@ namespace UnityEngine
             if (type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)) return true;
             if (type.IsArray) return type.GetArrayRank() == 1 && IsSerializable(type.GetElementType());
             if (type.IsGenericType)
-            {
-                Type definition = type.GetGenericTypeDefinition();
-                Type[] args = type.GetGenericArguments();
-                if (definition == typeof(List<>)) return IsSerializable(args[0]);
-                if (definition == typeof(Dictionary<,>)) return IsSerializable(args[0]) && IsSerializable(args[1]);
-            }
+                return type.GetGenericTypeDefinition() == typeof(List<>) && IsSerializable(type.GetGenericArguments()[0]);
             if (type.IsValueType && type.Namespace == "UnityEngine") return true;
             return !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false);
         }
@@ -83,12 +78,6 @@ namespace UnityEngine
                 {
                     var copy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
                     for (int i = 0; i < array.Length; i++) copy.SetValue(CopyValue(array.GetValue(i), map), i);
-                    return copy;
-                }
-                case IDictionary dictionary:
-                {
-                    var copy = (IDictionary)Activator.CreateInstance(value.GetType());
-                    foreach (DictionaryEntry entry in dictionary) copy[entry.Key] = CopyValue(entry.Value, map);
                     return copy;
                 }
                 case IList list:

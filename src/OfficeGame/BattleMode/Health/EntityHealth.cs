@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Code.OfficeGame.BattleMode.HitBoxes;
 using R3;
@@ -20,11 +21,24 @@ namespace Code.OfficeGame.BattleMode.Health
         public ReadOnlyReactiveProperty<HealthData> HealthData => _healthData;
         public bool IsDead => _healthData.CurrentValue.CurrentHealth <= 0;
         
-        [SerializeField] public Dictionary<HitBoxPartType, int> hitBoxPartModifier = new();
+        [Serializable]
+        private struct PartModifier
+        {
+            public HitBoxPartType partType;
+            public int modifier;
+        }
+
+        // Unity serializes no dictionary, so the modifiers are a list put into the table in Awake.
+        [SerializeField] private PartModifier[] partModifiers;
+
+        public Dictionary<HitBoxPartType, int> hitBoxPartModifier = new();
         
         private void Awake()
         {
             _healthData = new ReactiveProperty<HealthData>(healthData);
+            if (partModifiers != null)
+                foreach (var part in partModifiers)
+                    hitBoxPartModifier[part.partType] = part.modifier;
         }
         
         /// <summary>

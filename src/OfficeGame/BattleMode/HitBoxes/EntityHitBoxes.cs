@@ -10,8 +10,17 @@ namespace Code.OfficeGame.BattleMode.HitBoxes
     /// </summary>
     public class EntityHitBoxes : MonoBehaviour
     {
-        [SerializeField] private System.Collections.Generic.Dictionary<HitBoxPartType, BoxCollider> bodyParts;
+        [Serializable]
+        private struct BodyPart
+        {
+            public HitBoxPartType partType;
+            public BoxCollider collider;
+        }
 
+        // Unity serializes no dictionary, so the parts are a list and the lookups are built in Awake.
+        [SerializeField] private BodyPart[] bodyParts;
+
+        private readonly System.Collections.Generic.Dictionary<HitBoxPartType, BoxCollider> _partToCollider = new();
         private readonly System.Collections.Generic.Dictionary<Collider, HitBoxPartType> _colliderToPart = new();
         private readonly Collider[] _hitResults = new Collider[8];
         private LayerMask _hitBoxLayerMask;
@@ -23,9 +32,12 @@ namespace Code.OfficeGame.BattleMode.HitBoxes
             if (bodyParts != null)
             {
                 // A part with a null collider is skipped, so it can never be reported as hit.
-                foreach (var (partType, collider) in bodyParts)
-                    if (collider != null)
-                        _colliderToPart[collider] = partType;
+                foreach (var part in bodyParts)
+                    if (part.collider != null)
+                    {
+                        _partToCollider[part.partType] = part.collider;
+                        _colliderToPart[part.collider] = part.partType;
+                    }
             }
         }
         
@@ -39,7 +51,7 @@ namespace Code.OfficeGame.BattleMode.HitBoxes
         /// </summary>
         public void CheckHitsForCurrentFrame(Timeline.IBattleSimulationContext simContext, Action<Collider, Collider, HitBoxPartType> onTargetHit, HitBoxPartType attackingBodyPart)
         {
-            if (!(bodyParts is not null && bodyParts.TryGetValue(attackingBodyPart, out var attackBox) && attackBox != null)) return;
+            if (!(_partToCollider.TryGetValue(attackingBodyPart, out var attackBox) && attackBox != null)) return;
             simContext?.RecordHitboxVisual(attackBox, Color.red);
 
             var transform = attackBox.transform;
@@ -62,8 +74,8 @@ namespace Code.OfficeGame.BattleMode.HitBoxes
                 // is not in its map.
                 var hitPart = HitBoxPartType.Chest;
 
-                if (defenderHitBoxes != null)
-                    defenderHitBoxes.TryGetPartType(hit, out hitPart);
+                if (defenderHitBoxes != null && !defenderHitBoxes.TryGetPartType(hit, out hitPart))
+                    hitPart = HitBoxPartType.Chest;
                 
                 onTargetHit?.Invoke(attackBox, hit, hitPart);
             }
