@@ -307,6 +307,7 @@ namespace Code.OfficeGame.BattleMode.Timeline
             {
                 var entity = _entities[i];
                 UpdateAnimatorLocomotionParams(entity);
+                if (entity.animator == null) continue;
 
                 // Root motion is measured as the change in the animator transform, then the local
                 // pose is put back. The change is applied to the motor instead, so the motor alone
@@ -466,8 +467,8 @@ namespace Code.OfficeGame.BattleMode.Timeline
             if (entity.animator == null || entity.KinematicCharacterMotor == null) return;
             var velocity = entity.KinematicCharacterMotor.Velocity;
             var motorTransform = entity.KinematicCharacterMotor.Transform;
-            entity.animator.SetFloat(VelocityForwardHash, Vector3.Project(velocity, motorTransform.right).magnitude);
-            entity.animator.SetFloat(VelocityRightHash, Vector3.Project(velocity, motorTransform.forward).magnitude);
+            entity.animator.SetFloat(VelocityForwardHash, Vector3.Project(velocity, motorTransform.forward).magnitude);
+            entity.animator.SetFloat(VelocityRightHash, Vector3.Project(velocity, motorTransform.right).magnitude);
         }
 
         /// <summary>
