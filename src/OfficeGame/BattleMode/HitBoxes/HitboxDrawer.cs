@@ -90,7 +90,8 @@ namespace Code.OfficeGame.BattleMode.HitBoxes
             // searches for the shader and logs the error again.
             if (_initialized) return;
 
-            _cubeMesh = GenerateUnitCubeMesh();
+            // Made once, as the shader search may run again on every call.
+            if (_cubeMesh == null) _cubeMesh = GenerateUnitCubeMesh();
             _propertyBlock = new MaterialPropertyBlock();
 
             var shader = Shader.Find("Custom/HitboxVisualizer");

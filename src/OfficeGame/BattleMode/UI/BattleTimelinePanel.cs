@@ -249,9 +249,9 @@ namespace Code.OfficeGame.BattleMode.UI
 
         public override async UniTask Close(CancellationToken cts = default)
         {
-            // Closing moves the panel away from 0 by its own height. InBack dips slightly before
-            // leaving.
-            var targetY = ((RectTransform)transform).rect.height;
+            // Closing slides the panel back down by its own height, where opening started it. InBack
+            // dips slightly before leaving.
+            var targetY = -((RectTransform)transform).rect.height;
             _motionHandle = LMotion
                 .Create(0f, targetY, duration)
                 .WithEase(Ease.InBack)
