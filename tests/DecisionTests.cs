@@ -27,6 +27,31 @@ namespace Tests
             Assert.InRange(Player.transform.position.z, 1.3f, 1.53f);
             Assert.Equal("Move", Text("PrevAction"));
             Assert.Equal(new[] { "Move", "Wait", "PlayerAttackMMA" }, MenuButtons());
+            // The last step straight ahead drove the forward blend, not the sideways one.
+            Assert.Equal(3f, Player.animator.GetFloat(Animator.StringToHash("VelocityForward")), 2);
+            Assert.Equal(0f, Player.animator.GetFloat(Animator.StringToHash("VelocityRight")), 2);
+        }
+
+        [Fact]
+        public void Move_TheFacingSetWithTheRotationToggleStaysWhenTheAimReturnsToTheSelectedPoint()
+        {
+            // Aiming back at the point itself gives no direction, which must not reset the facing.
+            Do("click Move", "mouse 0 50", "press Gameplay/ToggleRotationChange", "mouse 60 0", "mouse -60 0",
+                "release Gameplay/ToggleRotationChange", "press Gameplay/Select", "press Gameplay/Confirm", "frames 60");
+
+            Assert.InRange(Player.transform.eulerAngles.y, 80f, 100f);
+        }
+
+        [Fact]
+        public void Attack_TheFacingFollowsTheAimAndASelectedOneIsNotCarriedIntoTheNextDecision()
+        {
+            // The preview turns the player to the right, toward the aim.
+            Do("click PlayerAttackMMA", "frames 2", "mouse 200 0", "press Gameplay/Select", "frames 5");
+            Assert.InRange(Player.transform.eulerAngles.y, 45f, 135f);
+
+            Do("press Gameplay/Cancel", "frames 5", "click PlayerAttackMMA", "frames 2", "press Gameplay/Confirm", "frames 10");
+
+            Assert.Equal(0f, Player.transform.eulerAngles.y, 1);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Code.OfficeGame.BattleMode.Actions;
 using Code.OfficeGame.BattleMode.Actions.AI;
 using Code.OfficeGame.BattleMode.Health;
@@ -81,6 +82,70 @@ namespace Tests
             Assert.Equal(95, health.HealthData.CurrentValue.CurrentHealth);
             health.GetDamage(200, HitBoxPartType.Chest);
             Assert.True(health.IsDead);
+        }
+
+        [Fact]
+        public void HitBoxes_AHitBoxOutsideTheDefendersPartsCountsAsTheChest()
+        {
+            Do("frames 1");
+            // A box on the HitBox layer under Frank that is none of his parts, put at the player's hand.
+            var stray = new GameObject("Stray") { layer = LayerMask.NameToLayer("HitBox") };
+            stray.transform.SetParent(Frank.transform, false);
+            stray.transform.position = Player.GetComponentsInChildren<Transform>().Single(t => t.name == "RHand").position;
+            stray.AddComponent<BoxCollider>();
+            Physics.SyncTransforms();
+
+            var hits = new List<(Collider defender, HitBoxPartType part)>();
+            Player.EntityHitBoxes.CheckHitsForCurrentFrame(null, (_, defender, part) => hits.Add((defender, part)), HitBoxPartType.RHand);
+
+            Assert.Equal(HitBoxPartType.Chest, hits.Single(h => h.defender.name == "Stray").part);
+        }
+
+        [Fact]
+        public void Simulator_BakesAFighterThatHasNoAnimator()
+        {
+            Do("frames 1");
+            Dictionary<BattleActionType, BattleAction> actions = Container.All<BattleAction>().ToDictionary(a => a.ActionType);
+            var simulator = new BattleSimulator(actions, null);
+            Frank.animator = null;
+            simulator.BindEntities(new[] { Player, Frank });
+            var track = new BattleTimelineTrack();
+            var idle = new[] { EntityActionSlotSnapshot.CreateNone(0), EntityActionSlotSnapshot.CreateNone(0) };
+            track.Initialize(simulator.CaptureCurrentFrame(0, 0, idle, 0, Array.Empty<TimelineEvent>(), Array.Empty<FrameHitboxVisual>()));
+
+            var wait = new CountBattleActionDeciderResult { ActionType = BattleActionType.Wait, Count = 5 };
+            simulator.BakeFrom(track, 0, false, 0, new EntityActionSlotSnapshot
+            {
+                ActionType = BattleActionType.Wait,
+                DecisionResult = wait,
+                ActionData = actions[BattleActionType.Wait].MountAndGetFrames(Player, wait)
+            });
+
+            Assert.Equal(5, track.LastFrame);
+        }
+
+        [Fact]
+        public void AnimatorSnapshot_ALaterLayerMidTransitionLeavesTheEarlierLayerAtItsCapturedTime()
+        {
+            static Animator TwoLayers()
+            {
+                var animator = new GameObject("Animated").AddComponent<Animator>();
+                typeof(Animator).GetField("m_LayerCount", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(animator, 2);
+                return animator;
+            }
+
+            Animator source = TwoLayers();
+            source.Play(Animator.StringToHash("Idle"), 0, 0.3f);
+            source.Play(Animator.StringToHash("Aim"), 1, 0f);
+            source.CrossFadeInFixedTime(Animator.StringToHash("Shoot"), 0.5f, 1);
+            source.Update(0.2f);
+
+            Animator target = TwoLayers();
+            AnimatorSnapshot.GetSnapshot(source).RestoreTo(target);
+
+            Assert.Equal(0.5f, target.GetCurrentAnimatorStateInfo(0).normalizedTime, 3);
+            Assert.Equal(0.4f, target.GetAnimatorTransitionInfo(1).normalizedTime, 3);
+            Assert.Equal(Animator.StringToHash("Shoot"), target.GetNextAnimatorStateInfo(1).fullPathHash);
         }
 
         [Fact]
